@@ -1,0 +1,8 @@
+namespace SerializeHelper
+{
+    public enum SettingsFileType
+    {
+        XML,
+        Binary
+    }
+}
