@@ -66,10 +66,6 @@ namespace AssemblyVersionManager
                 MessageBox.Show("Required parameters projectdir or bindir are not passed as parameter! Version Manager will exit...", "Missing Parameters", MessageBoxButton.OK, MessageBoxImage.Error);
                 Environment.Exit(1);
             }
-            _versionChecker = new VersionChecker(ProjectDir, "AssemblyInfo.xml");
-            // Fills _assemblyInfos, the in-memory list that the grid, the mismatch count and every
-            // save use. This runs before the folder checks below.
-            _versionChecker.CheckAsselblyVersions(BinaryDir, out _assemblyInfos);
             Settings = SettingsHelper.LoadSettings();
             if (!Directory.Exists(BinaryDir))
             {
@@ -81,6 +77,10 @@ namespace AssemblyVersionManager
                 MessageBox.Show("Project dir does not exist!", "Missing Folder", MessageBoxButton.OK, MessageBoxImage.Error);
                 Environment.Exit(1);
             }
+            _versionChecker = new VersionChecker(ProjectDir, "AssemblyInfo.xml");
+            // Fills _assemblyInfos, the in-memory list that the grid, the mismatch count and every
+            // save use. This runs after the folder checks above.
+            _versionChecker.CheckAsselblyVersions(BinaryDir, out _assemblyInfos);
             Closing += OnClosing;
 
             InitializeComponent();

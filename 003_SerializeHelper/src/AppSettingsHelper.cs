@@ -122,7 +122,8 @@ namespace SerializeHelper
         public void SaveSettings(T settings)
         {
             //Backup
-            if (File.Exists(_filename))
+            var settingsFile = Path.Combine(_settingsPath, _filename);
+            if (File.Exists(settingsFile))
             {
                 if (NumberOfSettingsBackups != null)
                 {
@@ -132,7 +133,7 @@ namespace SerializeHelper
 
                         Directory.CreateDirectory(Path.GetDirectoryName(newName));
 
-                        File.Copy(_filename, newName);
+                        File.Copy(settingsFile, newName);
                         
                         CleanupBackupFiles();
                         SettingsBackupFiles = LoadBackupSettings();
