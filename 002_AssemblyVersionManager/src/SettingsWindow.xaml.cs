@@ -23,7 +23,7 @@ namespace AssemblyVersionManager
         private void SaveButton_OnClick(object sender, RoutedEventArgs e)
         {
             MainWindow.Settings.CopyExcludes = CopyExcludesTextBox.Text
-                .Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                .Split('\r', '\n')
                 .Select(x => x.Trim())
                 .Where(x => x.Length > 0)
                 .ToList();
