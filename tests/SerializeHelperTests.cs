@@ -96,5 +96,27 @@ namespace AssemblyVersionManager.Tests
                 AssertSample(helper.LoadSettings(), "newer");
             }
         }
+
+        [Fact]
+        public void AppSettingsHelper_StartsWithoutFolders_AndSavesWhenTheBackupOrTheSaveFailsWithNoHandler()
+        {
+            using (var temp = new TempFolder())
+            {
+                var settingsDir = Path.Combine(temp.Path, "settings");
+                var firstRun = new AppSettingsHelper<SampleSettings>(settingsDir, SettingsFileType.XML, null, Path.Combine(settingsDir, "backups"));
+                firstRun.SaveSettings(Sample);
+                firstRun.SaveSettings(Sample);
+                Assert.Single(firstRun.SettingsBackupFiles);
+
+                var backupPathIsAFile = Path.Combine(temp.Path, "backups.txt");
+                File.WriteAllText(backupPathIsAFile, "");
+                var failingBackup = new AppSettingsHelper<SampleSettings>(settingsDir, SettingsFileType.XML, null, backupPathIsAFile);
+                failingBackup.SaveSettings(new SampleSettings { Name = "saved", Values = new List<int> { 1, 2 } });
+                AssertSample(failingBackup.LoadSettings(), "saved");
+
+                Directory.CreateDirectory(Path.Combine(settingsDir, "Folder.config"));
+                new AppSettingsHelper<SampleSettings>(settingsDir, SettingsFileType.XML, "Folder.config").SaveSettings(Sample);
+            }
+        }
     }
 }

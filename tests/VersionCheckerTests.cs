@@ -28,6 +28,7 @@ namespace AssemblyVersionManager.Tests
                 var downgraded = CopyAssembly(typeof(Serializer).Assembly, binDir);
                 var unchanged = CopyAssembly(typeof(Assert).Assembly, binDir);
                 var added = CopyAssembly(typeof(FactAttribute).Assembly, binDir);
+                File.WriteAllText(Path.Combine(binDir, "Native.dll"), "not a managed library");
                 new Serializer().SaveObjectToXml(new AssemblyVersions
                 {
                     AssemblyInfos = new List<AssemblyInfo>
@@ -49,6 +50,7 @@ namespace AssemblyVersionManager.Tests
                 Assert.Equal(AssemblyActionType.ADD, actions[added.Name]);
                 Assert.Equal(AssemblyActionType.REMOVE, actions["Removed.Library"]);
                 Assert.Equal(4, infos.Count(x => x.NeedsConfirmation));
+                Assert.DoesNotContain("Native", actions.Keys);
 
                 // Confirm every change as the main window does, then save.
                 infos.RemoveAll(x => x.Action == AssemblyActionType.REMOVE);

@@ -40,7 +40,15 @@ namespace AssemblyVersionChecker
             // Only .dll files directly in the folder are scanned; subfolders are ignored.
             foreach (var assemblyPAth in Directory.GetFiles(pathToBinaries, "*.dll", SearchOption.TopDirectoryOnly))
             {
-                var assembly = AssemblyName.GetAssemblyName(assemblyPAth);
+                // A native library has no assembly name; it is skipped.
+                AssemblyName assembly = null;
+                try
+                {
+                    assembly = AssemblyName.GetAssemblyName(assemblyPAth);
+                }
+                catch (BadImageFormatException)
+                {
+                }
                 if (assembly != null)
                 {
                     if (infos != null && infos.Any())

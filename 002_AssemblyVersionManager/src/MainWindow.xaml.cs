@@ -167,17 +167,17 @@ namespace AssemblyVersionManager
                 MessageLabel.Content = "Ready";
                 MessageLabel.Foreground = new SolidColorBrush(Colors.Green);
             }
-            // Copying is enabled only with no pending confirmations and a target directory given.
-            if (!string.IsNullOrWhiteSpace(OutputDir))
+            // Copying is enabled only with no pending confirmations and an existing target directory.
+            if (Directory.Exists(OutputDir))
             {
-                BinariesDirLabel.Content = string.Format("\"{0}\"", OutputDir);
-                BinariesDirLabel.Foreground = new SolidColorBrush(Colors.Black);
+                OutputDirLabel.Content = string.Format("\"{0}\"", OutputDir);
+                OutputDirLabel.Foreground = new SolidColorBrush(Colors.Black);
             }
             else
             {
                 proceed = false;
-                BinariesDirLabel.Content = "Target directory not specified";
-                BinariesDirLabel.Foreground = new SolidColorBrush(Colors.Red);
+                OutputDirLabel.Content = "Not configured or not existing";
+                OutputDirLabel.Foreground = new SolidColorBrush(Colors.Red);
             }
             CopyBinariesButton.IsEnabled = proceed;
         }
@@ -185,6 +185,7 @@ namespace AssemblyVersionManager
         private void SaveConfig()
         {
             _versionChecker.SaveAssemblyVersions(_assemblyInfos);
+            _dirty = false;
         }
 
         private void CopyBinariesButton_OnClick(object sender, RoutedEventArgs e)

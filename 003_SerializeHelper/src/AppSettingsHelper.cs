@@ -73,6 +73,7 @@ namespace SerializeHelper
 
         private List<SettingsBackupFile> LoadBackupSettings()
         {
+            if (!Directory.Exists(_backupSettingsPath)) return new List<SettingsBackupFile>();
             return Directory.GetFiles(_backupSettingsPath)
                .Where(x => x.Contains("-Backup-") && x.EndsWith(".bak")).Select(x => new SettingsBackupFile(x))
                 .ToList();
@@ -140,7 +141,7 @@ namespace SerializeHelper
                     }
                     catch (Exception ex)
                     {
-                        BackupSettingsFailed(ex);
+                        BackupSettingsFailed?.Invoke(ex);
                     }
                 }
             }
@@ -153,18 +154,18 @@ namespace SerializeHelper
                     case SettingsFileType.XML:
                         var saveObjectResult = new Serializer().SaveObjectToXml(settings, _settingsPath, _filename);
                         if (!saveObjectResult.Successful)
-                            SaveSettingsFailed(saveObjectResult.Exception);
+                            SaveSettingsFailed?.Invoke(saveObjectResult.Exception);
                         break;
                     case SettingsFileType.Binary:
                         var saveObjectResult2 = new Serializer().SaveObjectToBinary(settings, _settingsPath, _filename);
                         if (!saveObjectResult2.Successful)
-                            SaveSettingsFailed(saveObjectResult2.Exception);
+                            SaveSettingsFailed?.Invoke(saveObjectResult2.Exception);
                         break;
                 }
             }
             catch (Exception ex)
             {
-                SaveSettingsFailed(ex);
+                SaveSettingsFailed?.Invoke(ex);
             }
         }
 
@@ -198,19 +199,25 @@ namespace SerializeHelper
                         case SettingsFileType.XML:
                             var saveObjectResult = new Serializer().SaveObjectToXml(settings, Path.GetDirectoryName(directory), Path.GetFileName(directory));
                             if (!saveObjectResult.Successful)
-                                ExportFailed(saveObjectResult.Exception);
+                            {
+                                ExportFailed?.Invoke(saveObjectResult.Exception);
+                                return;
+                            }
                             break;
                         case SettingsFileType.Binary:
                             var saveObjectResult2 = new Serializer().SaveObjectToBinary(settings, Path.GetDirectoryName(directory), Path.GetFileName(directory));
                             if (!saveObjectResult2.Successful)
-                                ExportFailed(saveObjectResult2.Exception);
+                            {
+                                ExportFailed?.Invoke(saveObjectResult2.Exception);
+                                return;
+                            }
                             break;
                     }
                     ExportSuccess?.Invoke();
                 }
                 catch (Exception ex)
                 {
-                    SaveSettingsFailed(ex);
+                    ExportFailed?.Invoke(ex);
                 }
             }
         }

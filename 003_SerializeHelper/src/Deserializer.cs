@@ -42,9 +42,11 @@ namespace SerializeHelper
                     return defaultValue;
                 }
 
-                var file = new FileStream(fullpath, FileMode.Open, FileAccess.Read, FileShare.Read); 
-                var obj = (T)deserializer.Deserialize(file);
-                file.Close();
+                T obj;
+                using (var file = new FileStream(fullpath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    obj = (T)deserializer.Deserialize(file);
+                }
 
                 returnParameter = new SerializeHelperReturnParameter(true);
                 return obj;
@@ -84,7 +86,7 @@ namespace SerializeHelper
                     return defaultValue;
                 }
 
-                using (Stream open = File.Open(fullpath, FileMode.Open))
+                using (Stream open = File.Open(fullpath, FileMode.Open, FileAccess.Read))
                 {
                     var binaryFormatter = new BinaryFormatter();
                     returnParameter = new SerializeHelperReturnParameter(true);
