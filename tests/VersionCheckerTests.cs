@@ -18,7 +18,7 @@ namespace AssemblyVersionManager.Tests
         }
 
         [Fact]
-        public void CheckAsselblyVersions_ReportsEachAction_AndSavedVersionsAreReadBack()
+        public void CheckAssemblyVersions_ReportsEachAction_AndSavedVersionsAreReadBack()
         {
             using (var temp = new TempFolder())
             {
@@ -41,7 +41,7 @@ namespace AssemblyVersionManager.Tests
                 }, projectDir, "AssemblyInfo.xml");
 
                 var checker = new VersionChecker(projectDir, "AssemblyInfo.xml");
-                checker.CheckAsselblyVersions(binDir, out var infos);
+                checker.CheckAssemblyVersions(binDir, out var infos);
 
                 var actions = infos.ToDictionary(x => x.AssemblyName, x => x.Action);
                 Assert.Equal(AssemblyActionType.UPGRADE, actions[upgraded.Name]);
@@ -57,7 +57,7 @@ namespace AssemblyVersionManager.Tests
                 infos.ForEach(x => x.VersionFromConfig = x.CurrentVersion);
                 checker.SaveAssemblyVersions(infos);
 
-                new VersionChecker(projectDir, "AssemblyInfo.xml").CheckAsselblyVersions(binDir, out var reread);
+                new VersionChecker(projectDir, "AssemblyInfo.xml").CheckAssemblyVersions(binDir, out var reread);
                 Assert.Equal(4, reread.Count);
                 Assert.All(reread, x => Assert.Equal(AssemblyActionType.OK, x.Action));
                 Assert.Equal(upgraded.Version.ToString(), reread.Single(x => x.AssemblyName == upgraded.Name).VersionFromConfig.ToString());

@@ -32,19 +32,19 @@ namespace AssemblyVersionChecker
             }
         }
 
-        public void CheckAsselblyVersions(string pathToBinaries, out List<AssemblyInfo> assemblyInfos)
+        public void CheckAssemblyVersions(string pathToBinaries, out List<AssemblyInfo> assemblyInfos)
         {
             // Records read from the settings file are updated in place, so entries for libraries
             // not found in the folder keep a null CurrentVersion and report REMOVE.
             var infos = _assemblyVersions?.AssemblyInfos;
             // Only .dll files directly in the folder are scanned; subfolders are ignored.
-            foreach (var assemblyPAth in Directory.GetFiles(pathToBinaries, "*.dll", SearchOption.TopDirectoryOnly))
+            foreach (var assemblyPath in Directory.GetFiles(pathToBinaries, "*.dll", SearchOption.TopDirectoryOnly))
             {
                 // A native library has no assembly name; it is skipped.
                 AssemblyName assembly = null;
                 try
                 {
-                    assembly = AssemblyName.GetAssemblyName(assemblyPAth);
+                    assembly = AssemblyName.GetAssemblyName(assemblyPath);
                 }
                 catch (BadImageFormatException)
                 {
@@ -65,7 +65,7 @@ namespace AssemblyVersionChecker
                             infos?.Add(new AssemblyInfo()
                             {
                                 AssemblyName = assembly.Name,
-                                AssemblyPath = assemblyPAth,
+                                AssemblyPath = assemblyPath,
                                 CurrentVersion = new ModuleVersion(assembly.Version.ToString())
                             });
 
@@ -77,7 +77,7 @@ namespace AssemblyVersionChecker
                         infos?.Add(new AssemblyInfo()
                         {
                             AssemblyName = assembly.Name,
-                            AssemblyPath = assemblyPAth,
+                            AssemblyPath = assemblyPath,
                             CurrentVersion = new ModuleVersion(assembly.Version.ToString())
                         });
                     }

@@ -80,7 +80,7 @@ namespace AssemblyVersionManager
             _versionChecker = new VersionChecker(ProjectDir, "AssemblyInfo.xml");
             // Fills _assemblyInfos, the in-memory list that the grid, the mismatch count and every
             // save use. This runs after the folder checks above.
-            _versionChecker.CheckAsselblyVersions(BinaryDir, out _assemblyInfos);
+            _versionChecker.CheckAssemblyVersions(BinaryDir, out _assemblyInfos);
             Closing += OnClosing;
 
             InitializeComponent();
