@@ -190,14 +190,14 @@ namespace SerializeHelper
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                var directory = dialog.FileName;
+                var fileName = dialog.FileName;
 
                 try
                 {
                     switch (_settingsFileType)
                     {
                         case SettingsFileType.XML:
-                            var saveObjectResult = new Serializer().SaveObjectToXml(settings, Path.GetDirectoryName(directory), Path.GetFileName(directory));
+                            var saveObjectResult = new Serializer().SaveObjectToXml(settings, Path.GetDirectoryName(fileName), Path.GetFileName(fileName));
                             if (!saveObjectResult.Successful)
                             {
                                 ExportFailed?.Invoke(saveObjectResult.Exception);
@@ -205,7 +205,7 @@ namespace SerializeHelper
                             }
                             break;
                         case SettingsFileType.Binary:
-                            var saveObjectResult2 = new Serializer().SaveObjectToBinary(settings, Path.GetDirectoryName(directory), Path.GetFileName(directory));
+                            var saveObjectResult2 = new Serializer().SaveObjectToBinary(settings, Path.GetDirectoryName(fileName), Path.GetFileName(fileName));
                             if (!saveObjectResult2.Successful)
                             {
                                 ExportFailed?.Invoke(saveObjectResult2.Exception);
@@ -239,12 +239,12 @@ namespace SerializeHelper
 
             if (result == System.Windows.Forms.DialogResult.OK)
             {
-                var directory = dialog.FileName;
+                var fileName = dialog.FileName;
 
                 switch (_settingsFileType)
                 {
                     case SettingsFileType.XML:
-                        returnObject = new Deserializer().OpenFromXml<T>(Path.GetDirectoryName(directory), out var parameter, DefaultSettings, Path.GetFileName(directory));
+                        returnObject = new Deserializer().OpenFromXml<T>(Path.GetDirectoryName(fileName), out var parameter, DefaultSettings, Path.GetFileName(fileName));
                         if (!parameter.Successful)
                         {
                             ImportFailed?.Invoke(parameter.Exception);
@@ -255,7 +255,7 @@ namespace SerializeHelper
                         }
                         break;
                     case SettingsFileType.Binary:
-                        returnObject = new Deserializer().OpenFromBinary<T>(Path.GetDirectoryName(directory), out var parameter2, DefaultSettings, Path.GetFileName(directory));
+                        returnObject = new Deserializer().OpenFromBinary<T>(Path.GetDirectoryName(fileName), out var parameter2, DefaultSettings, Path.GetFileName(fileName));
                         if (!parameter2.Successful)
                         {
                             ImportFailed?.Invoke(parameter2.Exception);

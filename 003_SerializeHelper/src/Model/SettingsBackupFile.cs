@@ -19,8 +19,8 @@ namespace SerializeHelper.Model
             SettingsFullpath = settingsBackupPath;
             try
             {
-                var adj = SettingsFileNameWithoutExtension.Split('-')[2];
-                SettingsTime = DateTime.ParseExact(adj, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
+                var backupTime = SettingsFileNameWithoutExtension.Split('-')[2];
+                SettingsTime = DateTime.ParseExact(backupTime, "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
             }
             catch
             {
