@@ -190,9 +190,7 @@ namespace AssemblyVersionManager
 
         private void CopyBinariesButton_OnClick(object sender, RoutedEventArgs e)
         {
-            var destDir = OutputDir;
-            
-            if (MessageBox.Show(string.Format("Copy binaries to:\n\n\"{0}\"", destDir), "Copy binaries", MessageBoxButton.OKCancel,
+            if (MessageBox.Show(string.Format("Copy binaries to:\n\n\"{0}\"", OutputDir), "Copy binaries", MessageBoxButton.OKCancel,
                     MessageBoxImage.Question) ==
                 MessageBoxResult.OK)
             {

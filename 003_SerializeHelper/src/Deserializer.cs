@@ -28,7 +28,7 @@ namespace SerializeHelper
                 
                 var fullpath = path + "\\" + specificFilename;
                 var deserializer = new XmlSerializer(typeof(T));
-                if (!File.Exists($@"{path}\{specificFilename}"))
+                if (!File.Exists(fullpath))
                 {
                     if (saveDefaultObject)
                     {
@@ -72,7 +72,7 @@ namespace SerializeHelper
                 if (specificFilename == null) specificFilename = typeof(T).Name + ".bin";
                 
                 var fullpath = path + "\\" + specificFilename;
-                if (!File.Exists($@"{path}\{specificFilename}"))
+                if (!File.Exists(fullpath))
                 {
                     if (saveDefaultObject)
                     {
